@@ -146,19 +146,19 @@ namespace AppServerStandIn
 
         public int GenerarRMT(object[] pDataIN)
         {
-            Answer(null, "GenerarRMT", pDataIN);
+            Answer(null, "GenerarRMT");
             return pDataIN.Length;
         }
 
         public void AsignaEmpresa(object[] pDataIN)
         {
-            Answer(null, "AsignaEmpresa", pDataIN);
+            Answer(null, "AsignaEmpresa");
             company = Required(pDataIN.ElementAtOrDefault(0), "company");
         }
 
         public int EjecutarSQL(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
-            Answer(null, "EjecutarSQL", pDataIN);
+            Answer(null, "EjecutarSQL");
             pDataOUT = new object[] { Required(pDataIN.ElementAtOrDefault(0), "SQL text"), user, company };
             pStError = "";
             return 0;
