@@ -60,8 +60,9 @@ namespace KNmIdaneBD
         #region Midas.IAppServer Members
 
         /// <summary>
-        /// On a communication or timeout failure, this reconnects once and repeats the update. A
-        /// failure in the retry propagates out of the catch block unwrapped, not as a COMException.
+        /// On a communication failure, this reconnects once and repeats the update; on a timeout it
+        /// reconnects and reports the timeout. A failure in the retry propagates out of the catch
+        /// block unwrapped, not as a COMException.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -82,11 +83,12 @@ namespace KNmIdaneBD
                 object obj = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 return obj == null ? DBNull.Value : obj;
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
+                // The update may have been applied before the reply timed out, so it is not sent
+                // again: the channel is rebuilt for the next call and the timeout is reported.
                 InicializaServer();
-                object obj = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return obj == null ? DBNull.Value : obj;
+                throw new COMException(ex.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -347,8 +349,9 @@ namespace KNmIdaneBD
         {
             g_valueA = valueA;
             g_valueB = valueB;
-            // A new channel is created each time and the previous one is neither closed nor
-            // aborted here.
+            // A new channel is created each time and the previous one, if any, is aborted.
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = new ServiceWrapper<KNmIdaneBD.ServiceReference.IKNmIdaneWCF>(valueA, valueB).Channel;
         }
 
@@ -557,8 +560,9 @@ namespace KNmIdaneBD
         }
 
         /// <summary>
-        /// On communication or timeout failures this reconnects, logs in again and runs the SQL a
-        /// second time. An exception from that retry is not wrapped.
+        /// On communication failures this reconnects, logs in again and runs the SQL a second time;
+        /// on a timeout it reconnects and reports the timeout. An exception from that retry is not
+        /// wrapped.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
@@ -583,14 +587,12 @@ namespace KNmIdaneBD
                 pDataOUT = (object)TempB;
                 return Resultado;
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
+                // The statement may have run before the reply timed out, so it is not run again:
+                // the channel is rebuilt for the next call and the timeout is reported.
                 InicializaServer();
-                object TempA = (object)pDataIN;
-                object[] TempB;
-                int Resultado = com.EjecutarSQL((Object[])TempA, out TempB, out pStError);
-                pDataOUT = (object)TempB;
-                return Resultado;
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {

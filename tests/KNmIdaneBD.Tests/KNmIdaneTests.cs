@@ -175,8 +175,10 @@ public class KNmIdaneTests : IDisposable
     }
 
     [Fact]
-    public void A_dropped_session_is_reconnected_and_logged_in_again_by_the_calls_that_retry()
+    public void A_dropped_session_is_reconnected_and_logged_in_again_and_timed_out_changes_are_not_sent_twice()
     {
+        // Under Mono the first call after a drop times out: AS_GetRecords reads again, while
+        // AS_ApplyUpdates and EjecutarSQL report the timeout and leave the session logged in.
         var server = LoggedIn();
         int count;
         object parameters = 1, ownerData = null;
@@ -184,12 +186,14 @@ public class KNmIdaneTests : IDisposable
         Assert.Equal("AS_GetRecords{\"dsp\", \"\", {1}} for ana@", server.AS_GetRecords("dsp", -1, out count, 0, "", ref parameters, ref ownerData));
 
         RestartServer();
+        Assert.Contains("inactividad", Assert.Throws<COMException>(() => server.AS_ApplyUpdates("dsp", "d", 0, out count, ref ownerData)).Message);
         Assert.Same(DBNull.Value, server.AS_ApplyUpdates("dsp", "d", 0, out count, ref ownerData));
         Assert.Equal("AS_ApplyUpdates{\"dsp\", \"d\", 0} for ana@", ownerData);
 
         RestartServer();
         object dataOut;
         string error;
+        Assert.Contains("inactividad", Assert.Throws<COMException>(() => server.EjecutarSQL(new object[] { "select 1" }, out dataOut, out error)).Message);
         server.EjecutarSQL(new object[] { "select 1" }, out dataOut, out error);
         Assert.Equal(new object[] { "select 1", "ana", null }, dataOut);
     }
