@@ -11,7 +11,7 @@ namespace KNmIdaneBD
     [Guid("873BBCE0-AAC9-426D-A8A7-45C5D5CB08D6")]
     public interface IKNmIdane
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string server, string service);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();

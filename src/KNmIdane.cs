@@ -26,8 +26,8 @@ namespace KNmIdaneBD
         /// Kept so InicializaServer can rebuild the channel with the same two values that were last
         /// passed to Set_Appserver.
         /// </summary>
-        String g_valueA;
-        String g_valueB;
+        String g_server;
+        String g_service;
         String Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
         /// <summary>
         /// g_data_in holds the last login input so a reconnect can log in again. g_data_out and
@@ -47,7 +47,7 @@ namespace KNmIdaneBD
         {
             // The order matters: the channel must be recreated before logging in again, since the
             // session is required and a new channel has no login.
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_server, g_service);
             // A result of 1 is treated as a failed re-login and surfaces the server's error text.
             // Any other value, including the 0 that ProgramLogin returns after a communication or
             // timeout failure, lets the retried call go ahead.
@@ -345,14 +345,14 @@ namespace KNmIdaneBD
 
         #region Configuration
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string server, string service)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_server = server;
+            g_service = service;
             // A new channel is created each time and the previous one, if any, is aborted.
             if (com != null)
                 ((IClientChannel)com).Abort();
-            com = new ServiceWrapper<KNmIdaneBD.ServiceReference.IKNmIdaneWCF>(valueA, valueB).Channel;
+            com = new ServiceWrapper<KNmIdaneBD.ServiceReference.IKNmIdaneWCF>(server, service).Channel;
         }
 
         void OnChannelFaulted(object sender, EventArgs e)
