@@ -402,9 +402,9 @@ namespace KNmIdaneBD
             try
             {
                 object[] Temp;
-                int Resutado = com.Generic(arrParams, out Temp);
+                int Resultado = com.Generic(arrParams, out Temp);
                 pDataOUT = Temp;
-                return Resutado;
+                return Resultado;
             }
             catch (FaultException ex)
             {
