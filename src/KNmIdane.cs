@@ -481,13 +481,12 @@ namespace KNmIdaneBD
         {
             try
             {
-                // pDataIN must be an object array; a different type fails the cast and is reported
-                // through the general handler.
-                object Temp = (object)pArrPrograma;                
+                // pArrPrograma must be an object array; a different type fails the cast and is
+                // reported through the general handler.
                 Object[] Salida;
 
-                com.BuscarPathProgramaArreglo((Object[])Temp, pStParams, pStTipUsua, pStCodUsua, out Salida);
-                pDataOUT = (object)Salida;
+                com.BuscarPathProgramaArreglo((Object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out Salida);
+                pDataOUT = Salida;
 
             }
             catch (FaultException ex)
@@ -512,9 +511,7 @@ namespace KNmIdaneBD
         {
             try
             {
-                object Temp = (object)pDataIN;
-                int Resultado = com.GenerarRMT((Object[])Temp);
-                return Resultado;
+                return com.GenerarRMT((Object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -538,8 +535,7 @@ namespace KNmIdaneBD
         {
             try
             {
-                object Temp = (object)pDataIN;
-                com.AsignaEmpresa((Object[])Temp);
+                com.AsignaEmpresa((Object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -568,10 +564,9 @@ namespace KNmIdaneBD
         {
             try
             {
-                object TempA = (object)pDataIN;
-                object[] TempB;
-                int Resultado = com.EjecutarSQL((Object[])TempA, out TempB, out pStError);
-                pDataOUT = (object)TempB;
+                object[] Temp;
+                int Resultado = com.EjecutarSQL((Object[])pDataIN, out Temp, out pStError);
+                pDataOUT = Temp;
                 return Resultado;
             }
             catch (FaultException ex)
@@ -581,10 +576,9 @@ namespace KNmIdaneBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                object TempA = (object)pDataIN;
-                object[] TempB;
-                int Resultado = com.EjecutarSQL((Object[])TempA, out TempB, out pStError);
-                pDataOUT = (object)TempB;
+                object[] Temp;
+                int Resultado = com.EjecutarSQL((Object[])pDataIN, out Temp, out pStError);
+                pDataOUT = Temp;
                 return Resultado;
             }
             catch (TimeoutException ex)
