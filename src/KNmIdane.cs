@@ -152,8 +152,8 @@ namespace KNmIdaneBD
         }
 
         /// <summary>
-        /// Any non-DBNull Data must already be an object array. Otherwise the cast throws and is
-        /// reported through the general handler as a COMException.
+        /// Any non-DBNull Data must already be an object array. Otherwise the cast, made before the
+        /// try, throws an InvalidCastException that reaches the caller unwrapped.
         /// </summary>
         public object AS_DataRequest(string ProviderName, object Data)
         {
